@@ -23,7 +23,7 @@ public class HoleController : MonoBehaviour
     /// Candidate targets for the bot. Null entries are skipped when the nearest item is chosen.
     /// RemoveItemFromList drops swallowed items.
     /// </summary>
-    [SerializeField] List<Transform> listItemTF = new List<Transform>();
+    [SerializeField] public List<Transform> listItemTF = new List<Transform>();
 
     [Header("Level Upgrade")]
     [SerializeField] Slider sliderLevel;
@@ -217,7 +217,8 @@ public class HoleController : MonoBehaviour
         tweenSlider.Kill();
         tweenSlider = sliderLevel.DOValue(m_currentExp, 0.3f);
         // Only one level-up per claim. Extra exp is dropped because UpSize sets m_currentExp to 0.
-        if (m_currentExp >= Singleton<GameData>.Instance.cSVHoleDatas[m_currentSize].ExpToUpSize)
+        // The table's last row is the largest size.
+        if (m_currentSize < Singleton<GameData>.Instance.cSVHoleDatas.Length - 1 && m_currentExp >= Singleton<GameData>.Instance.cSVHoleDatas[m_currentSize].ExpToUpSize)
         {
             UpSize();
         }
@@ -241,8 +242,8 @@ public class HoleController : MonoBehaviour
         VFX_LevelUp.Clear();
         VFX_LevelUp.Play();
 
-        // Increment before reading the table: every lookup below uses the new size's row. The last
-        // row has no next row, so growing past it throws.
+        // Increment before reading the table: every lookup below uses the new size's row. CheckSize
+        // stops at the last row.
         m_currentSize++;
         CheckUseBoosterSize();
         
@@ -262,8 +263,11 @@ public class HoleController : MonoBehaviour
 
         sliderLevel.value = m_currentExp;
 
-        // The camera follows the base table scale, even while the enlarge booster is active.
-        Singleton<CameraController>.Instance.SetOrthorSizeCamera(Singleton<GameData>.Instance.cSVHoleDatas[m_currentSize].Scale);
+        // The camera follows the player's scale, with the enlarge booster's 0.5 while it is active.
+        if (!isBot)
+        {
+            Singleton<CameraController>.Instance.SetOrthorSizeCamera(m_scale);
+        }
 
         txtSize.text = "Size " + m_currentSize.ToString();
 
@@ -311,12 +315,12 @@ public class HoleController : MonoBehaviour
             {
                 Singleton<MainCanvas>.Instance.popupGameplay.UpdateSlider(2, TimeUntilReset(dateTimeStart_Magnet, 8));
 
-                RaycastHit[] listItems = Physics.SphereCastAll(transform.position, radiusDetect, Vector3.forward, Mathf.Infinity, layerItem);
+                Collider[] listItems = Physics.OverlapSphere(transform.position, radiusDetect, layerItem);
 
                 Transform item;
                 Rigidbody rg;
 
-                foreach (RaycastHit itemCast in listItems)
+                foreach (Collider itemCast in listItems)
                 {
                     item = itemCast.transform;
                     rg = item.GetComponent<Rigidbody>();
@@ -524,8 +528,9 @@ public class HoleController : MonoBehaviour
         VFX_StunByBomb.Clear();
         VFX_StunByBomb.Play();
         isStun = true;
-        // The stun lasts 5 s and the fill image drains in step with it. A second bomb restarts the
-        // tween, and the earlier tween's OnComplete may still clear the stun early.
+        // The stun lasts 5 s and the fill image drains in step with it. A second bomb kills the
+        // earlier tween, so the stun lasts 5 s from the latest bomb.
+        imgSliderStun.DOKill();
         imgSliderStun.DOFillAmount(0f, 5).OnComplete(delegate
         {
             imgSliderStun.gameObject.SetActive(false);
@@ -560,6 +565,28 @@ public class HoleController : MonoBehaviour
         if (hole)
         {
             isCollisingWithHole = false;
+        }
+    }
+
+    // An item came inside: only the player's hole scores and plays the item's effect.
+    void OnTriggerEnter(Collider other)
+    {
+        ItemController item = other.GetComponent<ItemController>();
+        m_currentExp += item.m_expBonus;
+        foreach (HoleController bot in Singleton<GameController>.Instance.listBot)
+        {
+            bot.RemoveItemFromList(item.transform);
+        }
+
+        if (isBot)
+        {
+            CheckSize();
+            ObjectPoolingManager.Instance.DespawnPool(item.gameObject);
+        }
+        else
+        {
+            ClaimExp();
+            item.ClaimAndDestroy();
         }
     }
 

@@ -17,10 +17,9 @@ public class ItemController : MonoBehaviour
 
     public string type;
 
-    protected virtual void Start()
+    protected virtual void Awake()
     {
-        // Set in Start, so on a first OnEnable coll and rgItem are still null and those checks
-        // skip.
+        // Set in Awake, which runs before the first OnEnable.
         coll = GetComponent<Collider>();  // Get the Collider component
         rgItem = GetComponent<Rigidbody>();
     }

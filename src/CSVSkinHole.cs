@@ -1,0 +1,6 @@
+[System.Serializable]
+public class CSVSkinHole
+{
+    public int ID;
+    public string URL_Prefab;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CameraController : MonoBehaviour
+{
+    [SerializeField] float baseSize = 10f;
+
+    public void SetOrthorSizeCamera(float scale)
+    {
+        GetComponent<Camera>().orthographicSize = baseSize * scale;
+    }
+}

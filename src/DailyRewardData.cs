@@ -1,0 +1,5 @@
+[System.Serializable]
+public class DailyRewardData
+{
+    public int m_EventClaim;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MainCanvas : MonoBehaviour
+{
+    public PopupGameplay popupGameplay;
+}

@@ -1,0 +1,28 @@
+// Stand-in for Unity's navigation agent (UnityEngine.AI) on a flat navmesh: it drives its object
+// straight to the destination.
+using System;
+
+namespace UnityEngine.AI;
+
+public class NavMeshAgent : Behaviour
+{
+    public float speed;
+    public bool hasPath;
+    public Vector3 velocity;
+    Vector3 m_destination;
+
+    public bool SetDestination(Vector3 target)
+    {
+        m_destination = target;
+        return hasPath = true;
+    }
+
+    void FixedUpdate()
+    {
+        Vector3 toGo = m_destination - transform.position;
+        float step = hasPath ? Math.Min(speed * Time.fixedDeltaTime, toGo.magnitude) : 0f;
+        velocity = toGo.normalized * (step / Time.fixedDeltaTime);
+        transform.position += toGo.normalized * step;
+        hasPath = step < toGo.magnitude;
+    }
+}
