@@ -78,9 +78,10 @@ public class GameScene
     public void Step()
     {
         Engine.Tick();
+        ItemController[] items = Object.FindObjectsOfType<ItemController>();
         foreach (HoleController hole in new[] { player, bot })
         {
-            foreach (ItemController item in Object.FindObjectsOfType<ItemController>())
+            foreach (ItemController item in items)
             {
                 if (item.gameObject.activeSelf && Vector3.Distance(item.transform.position, hole.transform.position) < hole.transform.localScale.x / 2)
                     hole.gameObject.SendMessage("OnTriggerEnter", item.coll);

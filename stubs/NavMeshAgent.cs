@@ -22,7 +22,7 @@ public class NavMeshAgent : Behaviour
         Vector3 toGo = m_destination - transform.position;
         float step = hasPath ? Math.Min(speed * Time.fixedDeltaTime, toGo.magnitude) : 0f;
         velocity = toGo.normalized * (step / Time.fixedDeltaTime);
-        transform.position += toGo.normalized * step;
+        transform.position += velocity * Time.fixedDeltaTime;
         hasPath = step < toGo.magnitude;
     }
 }
