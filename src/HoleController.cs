@@ -130,7 +130,9 @@ public class HoleController : MonoBehaviour
         if (!Singleton<GameController>.Instance.isPlaying)
             return;
 
-        // While stunned, movement is skipped but booster timers still count down.
+        // While stunned, movement is skipped (the bot's agent stops too) but booster timers still
+        // count down.
+        if (agent) agent.isStopped = isStun;
         if (!isStun)
         {
             // Target direction (joystick for player, NavMesh for bot)

@@ -8,6 +8,7 @@ public class NavMeshAgent : Behaviour
 {
     public float speed;
     public bool hasPath;
+    public bool isStopped;
     public Vector3 velocity;
     Vector3 m_destination;
 
@@ -20,7 +21,7 @@ public class NavMeshAgent : Behaviour
     void FixedUpdate()
     {
         Vector3 toGo = m_destination - transform.position;
-        float step = hasPath ? Math.Min(speed * Time.fixedDeltaTime, toGo.magnitude) : 0f;
+        float step = hasPath && !isStopped ? Math.Min(speed * Time.fixedDeltaTime, toGo.magnitude) : 0f;
         velocity = toGo.normalized * (step / Time.fixedDeltaTime);
         transform.position += velocity * Time.fixedDeltaTime;
         hasPath = step < toGo.magnitude;
