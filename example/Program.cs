@@ -65,6 +65,6 @@ public static class Program
             boosters += running[i] ? $" {i}" + (i < 4 ? $" ({game.popup.ListProgressBooster[i].value:0.0}s)" : "") : "";
         Console.WriteLine($"{hole.gameObject.name}: {hole.transform.position} {GameScene.Get<TMPro.TextMeshPro>(hole, "txtSize").text} exp {hole.m_currentExp}"
             + $" score {game.controller.currentScore} time {game.controller.timeLeft:0.0} coins {DataSaveManager.playerSaveData.m_coin}"
-            + $" events {game.popup.m_EventClaim} stunned {GameScene.Get<bool>(hole, "isStun")} boosters [{boosters.Trim()}] touching {hole.isCollisingWithHole}");
+            + $" events {game.popup.m_EventClaim} stunned {GameScene.Get<bool>(hole, "isStun")} boosters [{boosters.Trim()}] touching {hole.isCollidingWithHole}");
     }
 }

@@ -82,7 +82,7 @@ public class HoleController : MonoBehaviour
     [SerializeField] Transform target; // Assign in Inspector
     [SerializeField] NavMeshAgent agent; // Assign in Inspector
 
-    public bool isCollisingWithHole;
+    public bool isCollidingWithHole;
 
     void Start()
     {
@@ -556,7 +556,7 @@ public class HoleController : MonoBehaviour
         if (hole)
         {
             // A single bool with no count: if two holes touch at once, the first exit clears it.
-            isCollisingWithHole = true;
+            isCollidingWithHole = true;
         }
     }
 
@@ -566,7 +566,7 @@ public class HoleController : MonoBehaviour
 
         if (hole)
         {
-            isCollisingWithHole = false;
+            isCollidingWithHole = false;
         }
     }
 

@@ -188,10 +188,10 @@ public class GameTests
     {
         game.bot.transform.position = new Vector3(0.5f, 0, 0);
         Run(0.02f);
-        Assert.True(player.isCollisingWithHole && game.bot.isCollisingWithHole);
+        Assert.True(player.isCollidingWithHole && game.bot.isCollidingWithHole);
         game.bot.transform.position = new Vector3(-8, 0, 8);
         Run(0.02f);
-        Assert.False(player.isCollisingWithHole || game.bot.isCollisingWithHole);
+        Assert.False(player.isCollidingWithHole || game.bot.isCollidingWithHole);
     }
 
     [Fact]
