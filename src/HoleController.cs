@@ -407,7 +407,7 @@ public class HoleController : MonoBehaviour
             {
                 isIndicator = false;
                 Singleton<MainCanvas>.Instance.popupGameplay.ListProgressBooster[1].gameObject.SetActive(false);
-                Singleton<MainCanvas>.Instance.popupGameplay.OffInidicator();
+                Singleton<MainCanvas>.Instance.popupGameplay.OffIndicator();
             }
         }
 

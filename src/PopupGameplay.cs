@@ -58,7 +58,7 @@ public class PopupGameplay : MonoBehaviour
         ListProgressBooster[index].value = (float)timeLeft.TotalSeconds;
     }
 
-    public void OffInidicator()
+    public void OffIndicator()
     {
         objIndicator.SetActive(false);
     }
