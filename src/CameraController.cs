@@ -4,7 +4,7 @@ public class CameraController : MonoBehaviour
 {
     [SerializeField] float baseSize = 10f;
 
-    public void SetOrthorSizeCamera(float scale)
+    public void SetOrthoSizeCamera(float scale)
     {
         GetComponent<Camera>().orthographicSize = baseSize * scale;
     }

@@ -268,7 +268,7 @@ public class HoleController : MonoBehaviour
         // The camera follows the player's scale, with the enlarge booster's 0.5 while it is active.
         if (!isBot)
         {
-            Singleton<CameraController>.Instance.SetOrthorSizeCamera(m_scale);
+            Singleton<CameraController>.Instance.SetOrthoSizeCamera(m_scale);
         }
 
         txtSize.text = "Size " + m_currentSize.ToString();
@@ -394,7 +394,7 @@ public class HoleController : MonoBehaviour
 
                 transform.DOScale(new Vector3(m_scale, 1f, m_scale), 1.5f);
 
-                Singleton<CameraController>.Instance.SetOrthorSizeCamera(m_scale);
+                Singleton<CameraController>.Instance.SetOrthoSizeCamera(m_scale);
                 Singleton<MainCanvas>.Instance.popupGameplay.ListProgressBooster[0].gameObject.SetActive(false);
             }
         }
@@ -456,7 +456,7 @@ public class HoleController : MonoBehaviour
 
             transform.DOScale(new Vector3(m_scale, 1f, m_scale), 1.5f);
 
-            Singleton<CameraController>.Instance.SetOrthorSizeCamera(m_scale);
+            Singleton<CameraController>.Instance.SetOrthoSizeCamera(m_scale);
 
             dateTimeStart_UpSize = DateTime.Now;
         }
