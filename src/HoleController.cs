@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
-using Lofelt.NiceVibrations;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.UI;
@@ -97,7 +96,7 @@ public class HoleController : MonoBehaviour
 
         // Instantiated under this transform and then reparented to TF_Skin, so the skin spins with
         // TF_Skin and not with the hole body.
-        GameObject spawnItem = Instantiate(Resources.Load<GameObject>(Singleton<GameData>.Instance.cSVSkinHoles[index].URL_Prefab), transform).gameObject;
+        GameObject spawnItem = Instantiate(Resources.Load<GameObject>(Singleton<GameData>.Instance.cSVSkinHoles[index].URL_Prefab), transform);
         spawnItem.transform.SetParent(TF_Skin);
         spawnItem.transform.localPosition = Vector3.zero;
         spawnItem.transform.localScale = Vector3.one;
@@ -429,7 +428,7 @@ public class HoleController : MonoBehaviour
 
     public void Flash()
     {
-        dateTimeStart_Flash = System.DateTime.Now;
+        dateTimeStart_Flash = DateTime.Now;
         isFlash = true;
         VFX_Flash.gameObject.SetActive(true);
         VFX_Flash.Clear();
@@ -441,10 +440,9 @@ public class HoleController : MonoBehaviour
     /// it.
     /// </summary>
     TimeSpan TimeUntilReset(DateTime dateTimeStart, float time)
-        {
-            DateTime updatedTime = DateTime.Now;
-            return dateTimeStart.AddSeconds(time) - updatedTime;
-        }
+    {
+        return dateTimeStart.AddSeconds(time) - DateTime.Now;
+    }
 
     public void Booster_UpSize()
     {

@@ -1,4 +1,3 @@
-using Lofelt.NiceVibrations;
 using UnityEngine;
 
 /// <summary>
