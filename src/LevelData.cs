@@ -27,7 +27,7 @@ public class PostionObject
 {
     public Vector3 position; //  Position
     public Vector3 scale; // Scale
-    public Vector3 rotation; // Rotaiton
+    public Vector3 rotation; // Rotation
     /// <summary>
     /// Experience given when this instance is swallowed.
     /// </summary>
