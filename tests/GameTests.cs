@@ -133,11 +133,11 @@ public class GameTests
     [Fact]
     public void SecondBombStunsForItsFullFiveSeconds()
     {
-        Vector3 bot = game.bot.transform.position;
+        Vector3 botStart = game.bot.transform.position;
         game.bot.StunByBomb();
         Spawn("Item_Bomb", Vector3.zero);
         Run(3);
-        Assert.Equal(bot, game.bot.transform.position);
+        Assert.Equal(botStart, game.bot.transform.position);
         Spawn("Item_Bomb", Vector3.zero);
         Run(4);
         Assert.True(Get<bool>(player, "isStun"));
